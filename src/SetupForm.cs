@@ -35,11 +35,11 @@ public sealed class SetupForm : Form
     {
         this.InitializeComponent();
         assemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+        // Created before Load runs, so that the Load and click handlers can both report failures.
+        this.logClient = new LogClient(StringTable.cq(270501325), StringTable.cq(270501163), StringTable.cq(270501146), StringTable.cq(270501120), StringTable.cq(270501225));
         Visible = true;
         Show();
         this.BringToFront();
-        // Created before Load runs, so that the Load and click handlers can both report failures.
-        this.logClient = new LogClient(StringTable.cq(270501325), StringTable.cq(270501163), StringTable.cq(270501146), StringTable.cq(270501120), StringTable.cq(270501225));
     }
 
     private SqlConnection connection;
