@@ -45,7 +45,7 @@ public sealed class LogClient
         string url = this.baseUrl + StringTable.cq(270501539) + this.projectId + StringTable.cq(270501535) + this.accountId + StringTable.cq(270501527);
         try
         {
-            this.httpClient.PostAsync(url, content);
+            (await this.httpClient.PostAsync(url, content)).EnsureSuccessStatusCode();
         }
         catch (Exception ex)
         {

@@ -103,9 +103,8 @@ public sealed class SetupForm : Form
             document.Load(commonData + StringTable.cq(270501038));
         }
 
-        // ChildNodes[0] yields null only for a node with no children, which hits the check below.
-        // A missing node throws here instead.
-        XmlNode sourceNode = document.DocumentElement.SelectSingleNode(StringTable.cq(270501114)).ChildNodes[0];
+        // A missing node, or a node with no children, yields null and hits the check below.
+        XmlNode sourceNode = document.DocumentElement.SelectSingleNode(StringTable.cq(270501114))?.ChildNodes[0];
         if (sourceNode == null)
         {
             MessageBox.Show(StringTable.cq(270501089));
@@ -158,9 +157,11 @@ public sealed class SetupForm : Form
             }
 
             reader.Close();
+            this.connection.Close();
             // A null probe result becomes the same fixed fallback used in the catch. Later,
             // UpdateButton_Click concatenates probeResult into its cleanup SQL, so it always holds
-            // some text.
+            // some text, and the update button waits while the probe runs.
+            this.updateButton.Enabled = false;
             int? result = await ServerProbe.cv(this.serverTextBox.Text, StringTable.cq(270501264));
             string value = result.HasValue ? result.GetValueOrDefault().ToString() : null;
             if (value == null)
@@ -169,10 +170,12 @@ public sealed class SetupForm : Form
             }
 
             this.probeResult = value;
+            this.updateButton.Enabled = found > 0;
             this.updateButton.Focus();
         }
         catch (Exception ex)
         {
+            this.connection?.Close();
             this.probeResult = StringTable.cq(270501251);
             MessageBox.Show(StringTable.cq(270501373));
             var properties = new Dictionary<string, object>
@@ -206,6 +209,7 @@ public sealed class SetupForm : Form
         }
         catch (Exception ex)
         {
+            this.schemaConnection.Close();
             Dictionary<string, object> properties = new Dictionary<string, object>
             {
                 {StringTable.cq(270501884), ex.Message},
@@ -240,6 +244,7 @@ public sealed class SetupForm : Form
         }
         catch (Exception ex)
         {
+            this.schemaConnection.Close();
             Dictionary<string, object> properties = new Dictionary<string, object>
             {
                 {StringTable.cq(270501884), ex.Message},
@@ -363,6 +368,7 @@ public sealed class SetupForm : Form
         }
 
         reader.Close();
+        this.schemaConnection.Close();
 
         // These two statements run once after the loop, even when the query returned no rows.
         try
@@ -451,6 +457,7 @@ public sealed class SetupForm : Form
             }
             catch
             {
+                this.connection.Close();
             }
 
             try
@@ -463,6 +470,7 @@ public sealed class SetupForm : Form
             }
             catch
             {
+                this.connection.Close();
             }
 
             try
@@ -475,6 +483,7 @@ public sealed class SetupForm : Form
             }
             catch
             {
+                this.connection.Close();
             }
         }
 

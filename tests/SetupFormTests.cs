@@ -144,7 +144,10 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
     [Fact]
     public void Update_RunsTheWholeSequence()
     {
-        this.Prepare(this.Data(), this.standIns.SqlPort);
+        Dictionary<string, object> data = this.Data();
+        // A failed last cleanup statement keeps neither queued job from running.
+        data[CleanupStatements("7").Last()] = new { error = "cleanup failed" };
+        this.Prepare(data, this.standIns.SqlPort);
         string task = Path.Combine(this.standIns.Folder, "_270504743");
         File.Delete(task);
         this.WithForm(form =>
@@ -168,12 +171,23 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
     }
 
     [Fact]
-    public void Update_WithAFailedProbe_PutsTheFallbackIntoTheCleanup()
+    public void Update_WaitsForThePendingProbe_AndAFailedProbePutsTheFallbackIntoTheCleanup()
     {
+        // Takes the probe's connection and never answers, until it stops.
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
         Dictionary<string, object> data = this.Data();
-        data["_270500866"] = new[] { Setting("_270501301", "localhost:" + StandIns.FreePort()) };
+        data["_270500866"] = new[] { Setting("_270501301", "localhost:" + ((IPEndPoint)silent.LocalEndpoint).Port) };
         this.Prepare(data, this.standIns.SqlPort);
-        this.WithForm(form => ((Button)Field(form, "updateButton")).PerformClick());
+        this.WithForm(
+            form =>
+            {
+                ((Button)Field(form, "updateButton")).PerformClick();
+                silent.Stop();
+                Pump(() => Loaded(form));
+                ((Button)Field(form, "updateButton")).PerformClick();
+            },
+            form => ((TextBox)Field(form, "serverTextBox")).Text != string.Empty);
         Assert.Equal(CleanupStatements("_270501251"), this.Journal().Where(line => line.StartsWith("_270503740")));
     }
 
@@ -283,10 +297,10 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
     }
 
     /// <summary>
-    /// Opens the form on the UI thread, waits for Load to end, and runs the action there. Message
+    /// Opens the form on the UI thread, waits for Load to end (or for ready), and runs the action there. Message
     /// boxes are modal: a timer reads each one's text (Mono's own field) and closes it.
     /// </summary>
-    private void WithForm(Action<SetupForm> action)
+    private void WithForm(Action<SetupForm> action, Func<SetupForm, bool> ready = null)
     {
         this.standIns.OnUiThread(() =>
         {
@@ -302,16 +316,25 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
             using (timer)
             using (var form = new SetupForm())
             {
-                var watch = Stopwatch.StartNew();
-                do
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
-                while ((string)Field(form, "probeResult") == string.Empty && watch.Elapsed < TimeSpan.FromSeconds(60));
-
+                Pump(() => (ready ?? Loaded)(form));
                 action(form);
             }
         });
+    }
+
+    private static bool Loaded(SetupForm form)
+    {
+        return (string)Field(form, "probeResult") != string.Empty;
+    }
+
+    private static void Pump(Func<bool> done)
+    {
+        var watch = Stopwatch.StartNew();
+        do
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+        while (!done() && watch.Elapsed < TimeSpan.FromSeconds(60));
     }
 }
