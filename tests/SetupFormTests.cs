@@ -297,8 +297,8 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
     }
 
     /// <summary>
-    /// Opens the form on the UI thread, waits for Load to end (or for ready), and runs the action there. Message
-    /// boxes are modal: a timer reads each one's text (Mono's own field) and closes it.
+    /// Opens the form on the UI thread, waits for Load to end (or for ready), and runs the action
+    /// there. Message boxes are modal: a timer reads each one's text (Mono's own field) and closes it.
     /// </summary>
     private void WithForm(Action<SetupForm> action, Func<SetupForm, bool> ready = null)
     {
