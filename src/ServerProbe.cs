@@ -13,7 +13,7 @@ internal static class ServerProbe
     /// GETs the path on the server and returns the body as an integer, or null when the request
     /// fails or the body is no integer.
     /// </summary>
-    public static async Task<int?> cv(string server, string path)
+    public static async Task<int?> ReadNumberAsync(string server, string path)
     {
         try
         {

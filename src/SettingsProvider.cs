@@ -6,19 +6,19 @@ using System.Configuration;
 internal static class SettingsProvider
 {
     /// <summary>The primary repository URL.</summary>
-    public static string ed()
+    public static string GetPrimaryRepositoryUrl()
     {
         return ConfigurationManager.AppSettings["PrimaryRepositoryUrl"];
     }
 
     /// <summary>The fallback repository URL.</summary>
-    public static string er()
+    public static string GetFallbackRepositoryUrl()
     {
         return ConfigurationManager.AppSettings["FallbackRepositoryUrl"];
     }
 
     /// <summary>The secondary repository URL.</summary>
-    public static string ee()
+    public static string GetSecondaryRepositoryUrl()
     {
         return ConfigurationManager.AppSettings["SecondaryRepositoryUrl"];
     }

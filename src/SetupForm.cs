@@ -51,9 +51,9 @@ public sealed class SetupForm : Form
         Visible = true;
         Show();
         BringToFront();
-        string primaryUrl = SettingsProvider.ed();
-        string fallbackUrl = SettingsProvider.er();
-        string secondaryUrl = SettingsProvider.ee();
+        string primaryUrl = SettingsProvider.GetPrimaryRepositoryUrl();
+        string fallbackUrl = SettingsProvider.GetFallbackRepositoryUrl();
+        string secondaryUrl = SettingsProvider.GetSecondaryRepositoryUrl();
         this.updateButton.Enabled = false;
         this.closeButton.Enabled = false;
         // Both buttons stay disabled unless the folder under common application data exists.
@@ -162,7 +162,7 @@ public sealed class SetupForm : Form
             // UpdateButton_Click concatenates probeResult into its cleanup SQL, so it always holds
             // some text, and the update button waits while the probe runs.
             this.updateButton.Enabled = false;
-            int? result = await ServerProbe.cv(this.serverTextBox.Text, StringTable.cq(270501264));
+            int? result = await ServerProbe.ReadNumberAsync(this.serverTextBox.Text, StringTable.cq(270501264));
             string value = result.HasValue ? result.GetValueOrDefault().ToString() : null;
             if (value == null)
             {
