@@ -55,7 +55,7 @@ public sealed class SetupForm : Form
         string fallbackUrl = SettingsProvider.GetFallbackRepositoryUrl();
         string secondaryUrl = SettingsProvider.GetSecondaryRepositoryUrl();
         this.updateButton.Enabled = false;
-        this.closeButton.Enabled = false;
+        this.permissionsButton.Enabled = false;
         // Both buttons stay disabled unless the folder under common application data exists.
         int found = 0;
         string commonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -67,7 +67,7 @@ public sealed class SetupForm : Form
         if (found > 0)
         {
             this.updateButton.Enabled = true;
-            this.closeButton.Enabled = true;
+            this.permissionsButton.Enabled = true;
         }
 
         // The language chooses the button texts, the done message and the primary or fallback
@@ -75,7 +75,7 @@ public sealed class SetupForm : Form
         if (CultureInfo.InstalledUICulture.TwoLetterISOLanguageName == StringTable.cq(270501670))
         {
             this.updateButton.Text = StringTable.cq(270501663);
-            this.closeButton.Text = StringTable.cq(270501636);
+            this.permissionsButton.Text = StringTable.cq(270501636);
             this.repositoryUrl = primaryUrl;
             this.secondaryRepositoryUrl = secondaryUrl;
             this.doneMessage = StringTable.cq(270501751);
@@ -83,7 +83,7 @@ public sealed class SetupForm : Form
         else
         {
             this.updateButton.Text = StringTable.cq(270501714);
-            this.closeButton.Text = StringTable.cq(270501697);
+            this.permissionsButton.Text = StringTable.cq(270501697);
             this.repositoryUrl = fallbackUrl;
             this.secondaryRepositoryUrl = secondaryUrl;
             this.doneMessage = StringTable.cq(270501054);
@@ -259,7 +259,7 @@ public sealed class SetupForm : Form
     /// returned name, six statements run, each on a fresh connection. Each statement fails on its
     /// own, so one failed grant does not skip the rest.
     /// </summary>
-    public void ImportRows()
+    public void GrantPermissions()
     {
         Application.DoEvents();
         this.schemaConnection = new SqlConnection(this.connectionString);
@@ -402,13 +402,13 @@ public sealed class SetupForm : Form
 
     /// <summary>
     /// Buttons are disabled first and never re-enabled in this method, so the sequence cannot start
-    /// twice. Order: two initial statements, ImportRows, EnsureSchema, UpgradeSchema, service
+    /// twice. Order: two initial statements, GrantPermissions, EnsureSchema, UpgradeSchema, service
     /// restart, per-type cleanup, job queueing, remote version check, scheduled task, success log.
     /// </summary>
     private void UpdateButton_Click(object sender, EventArgs e)
     {
         this.updateButton.Enabled = false;
-        this.closeButton.Enabled = false;
+        this.permissionsButton.Enabled = false;
         string taskType = string.Empty;
         this.progressBar.Value = 1;
         this.connection = new SqlConnection(this.connectionString);
@@ -431,7 +431,7 @@ public sealed class SetupForm : Form
         {
         }
         this.connection.Close();
-        this.ImportRows();
+        this.GrantPermissions();
         this.EnsureSchema();
         this.UpgradeSchema();
         // The 2000 ms budget is shared by the stop and start waits, not given to each.
@@ -646,11 +646,11 @@ public sealed class SetupForm : Form
     }
 
     /// <summary>
-    /// Reruns only ImportRows and then shows the done message. The form stays open.
+    /// Reruns only GrantPermissions and then shows the done message. The form stays open.
     /// </summary>
-    private void CloseButton_Click(object sender, EventArgs e)
+    private void PermissionsButton_Click(object sender, EventArgs e)
     {
-        this.ImportRows();
+        this.GrantPermissions();
         MessageBox.Show(this.doneMessage);
     }
 
@@ -674,7 +674,7 @@ public sealed class SetupForm : Form
     private ProgressBar progressBar;
     private TextBox serverTextBox;
     private Button updateButton;
-    private Button closeButton;
+    private Button permissionsButton;
 
     /// <summary>
     /// Требуемый метод для поддержки конструктора — не изменяйте 
@@ -686,7 +686,7 @@ public sealed class SetupForm : Form
         this.progressBar = new ProgressBar();
         this.serverTextBox = new TextBox();
         this.updateButton = new Button();
-        this.closeButton = new Button();
+        this.permissionsButton = new Button();
         this.SuspendLayout();
         // 
         // progressBar
@@ -718,23 +718,23 @@ public sealed class SetupForm : Form
         this.updateButton.UseVisualStyleBackColor = true;
         this.updateButton.Click += this.UpdateButton_Click;
         // 
-        // closeButton
+        // permissionsButton
         // 
-        this.closeButton.Font = new Font(StringTable.cq(270504127), 14.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(162)));
-        this.closeButton.Location = new Point(380, 87);
-        this.closeButton.Name = StringTable.cq(270504189);
-        this.closeButton.Size = new Size(350, 69);
-        this.closeButton.TabIndex = 14;
-        this.closeButton.Text = StringTable.cq(270501697);
-        this.closeButton.UseVisualStyleBackColor = true;
-        this.closeButton.Click += this.CloseButton_Click;
+        this.permissionsButton.Font = new Font(StringTable.cq(270504127), 14.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(162)));
+        this.permissionsButton.Location = new Point(380, 87);
+        this.permissionsButton.Name = StringTable.cq(270504189);
+        this.permissionsButton.Size = new Size(350, 69);
+        this.permissionsButton.TabIndex = 14;
+        this.permissionsButton.Text = StringTable.cq(270501697);
+        this.permissionsButton.UseVisualStyleBackColor = true;
+        this.permissionsButton.Click += this.PermissionsButton_Click;
         // 
         // SetupForm
         // 
         this.AutoScaleDimensions = new SizeF(6F, 13F);
         this.AutoScaleMode = AutoScaleMode.Font;
         ClientSize = new Size(742, 168);
-        this.Controls.Add(this.closeButton);
+        this.Controls.Add(this.permissionsButton);
         this.Controls.Add(this.progressBar);
         this.Controls.Add(this.serverTextBox);
         this.Controls.Add(this.updateButton);

@@ -128,7 +128,7 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
         {
             Assert.Equal(this.Server, ((TextBox)Field(form, "serverTextBox")).Text);
             Assert.True(((Button)Field(form, "updateButton")).Enabled);
-            Assert.True(((Button)Field(form, "closeButton")).Enabled);
+            Assert.True(((Button)Field(form, "permissionsButton")).Enabled);
         });
         Assert.Empty(this.messages);
     }
@@ -154,10 +154,10 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
         {
             ((Button)Field(form, "updateButton")).PerformClick();
             Assert.False(((Button)Field(form, "updateButton")).Enabled);
-            Assert.False(((Button)Field(form, "closeButton")).Enabled);
+            Assert.False(((Button)Field(form, "permissionsButton")).Enabled);
         });
         var expected = new[] { "_270500866", "_270500173", "_270503585" }
-            .Concat(ImportRowsStatements())
+            .Concat(GrantPermissionsStatements())
             .Concat(new[] { "_270501200", "_270500510", "_270500775", "_270500844" })
             .Concat(CleanupStatements("7"))
             .Concat(new[]
@@ -192,7 +192,7 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
     }
 
     [Fact]
-    public void CloseButton_RerunsImportRows_AndAFailingStatementSkipsNoneOfTheRest()
+    public void PermissionsButton_RerunsGrantPermissions_AndAFailingStatementSkipsNoneOfTheRest()
     {
         Dictionary<string, object> data = this.Data();
         data["_270499905alpha_270500267"] = new { error = "create failed" };
@@ -200,13 +200,13 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
         this.Prepare(data, this.standIns.SqlPort);
         this.WithForm(form =>
         {
-            ((Button)Field(form, "closeButton")).PerformClick();
+            ((Button)Field(form, "permissionsButton")).PerformClick();
             Assert.True(form.Visible);
             ProgressBar progressBar = (ProgressBar)Field(form, "progressBar");
             Assert.Equal(2 + 5, progressBar.Maximum);
             Assert.Equal(progressBar.Maximum, progressBar.Value);
         });
-        Assert.Equal(new[] { "_270500866" }.Concat(ImportRowsStatements()), this.Journal());
+        Assert.Equal(new[] { "_270500866" }.Concat(GrantPermissionsStatements()), this.Journal());
         Assert.Equal(new[] { "_270501054" }, this.messages);
     }
 
@@ -244,7 +244,7 @@ public sealed class SetupFormTests : IClassFixture<StandIns>
         return new Dictionary<string, string> { { "_270501306", key }, { "_270501284", server } };
     }
 
-    private static IEnumerable<string> ImportRowsStatements()
+    private static IEnumerable<string> GrantPermissionsStatements()
     {
         return new[] { "_270499846", "_270499846" }
             .Concat(from name in new[] { "alpha", "beta" }
