@@ -163,13 +163,7 @@ public sealed class SetupForm : Form
             // some text, and the update button waits while the probe runs.
             this.updateButton.Enabled = false;
             int? result = await ServerProbe.ReadNumberAsync(this.serverTextBox.Text, StringTable.cq(270501264));
-            string value = result.HasValue ? result.GetValueOrDefault().ToString() : null;
-            if (value == null)
-            {
-                value = StringTable.cq(270501251);
-            }
-
-            this.probeResult = value;
+            this.probeResult = result?.ToString() ?? StringTable.cq(270501251);
             this.updateButton.Enabled = found > 0;
             this.updateButton.Focus();
         }
@@ -265,8 +259,7 @@ public sealed class SetupForm : Form
         this.schemaConnection = new SqlConnection(this.connectionString);
         this.schemaConnection.Open();
         SqlCommand command = new SqlCommand(StringTable.cq(270499846), this.schemaConnection) { CommandType = CommandType.Text, CommandTimeout = 0 };
-        SqlDataReader reader;
-        reader = command.ExecuteReader();
+        SqlDataReader reader = command.ExecuteReader();
         DataTable table = new DataTable();
         table.Load(reader);
         int rowCount = table.Rows.Count;
@@ -444,12 +437,12 @@ public sealed class SetupForm : Form
                       StringTable.cq(270503899), StringTable.cq(270503872)
                  })
         {
-            string currentTask = taskType = item;
+            taskType = item;
             try
             {
                 // Built by concatenation: the task type appears several times and probeResult near
                 // the end, so both end up as literal SQL text.
-                string dataCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270503704) + taskType + StringTable.cq(270503681) + taskType + StringTable.cq(270503121) + currentTask + StringTable.cq(270502962) + probeResult + StringTable.cq(270502942);
+                string dataCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270503704) + taskType + StringTable.cq(270503681) + taskType + StringTable.cq(270503121) + taskType + StringTable.cq(270502962) + probeResult + StringTable.cq(270502942);
                 this.connection = new SqlConnection(this.connectionString);
                 this.connection.Open();
                 new SqlCommand(dataCleanup, this.connection) { CommandType = CommandType.Text }.ExecuteNonQuery();
@@ -462,7 +455,7 @@ public sealed class SetupForm : Form
 
             try
             {
-                string resultCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270502618) + taskType + StringTable.cq(270502595) + taskType + StringTable.cq(270503121) + currentTask + StringTable.cq(270502962) + probeResult + StringTable.cq(270502803);
+                string resultCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270502618) + taskType + StringTable.cq(270502595) + taskType + StringTable.cq(270503121) + taskType + StringTable.cq(270502962) + probeResult + StringTable.cq(270502803);
                 this.connection = new SqlConnection(this.connectionString);
                 this.connection.Open();
                 new SqlCommand(resultCleanup, this.connection) { CommandType = CommandType.Text }.ExecuteNonQuery();
@@ -475,7 +468,7 @@ public sealed class SetupForm : Form
 
             try
             {
-                string taskCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270501982) + taskType + StringTable.cq(270501959) + taskType + StringTable.cq(270503121) + currentTask + StringTable.cq(270502962) + probeResult + StringTable.cq(270502167);
+                string taskCleanup = StringTable.cq(270503740) + taskType + StringTable.cq(270501982) + taskType + StringTable.cq(270501959) + taskType + StringTable.cq(270503121) + taskType + StringTable.cq(270502962) + probeResult + StringTable.cq(270502167);
                 this.connection = new SqlConnection(this.connectionString);
                 this.connection.Open();
                 new SqlCommand(taskCleanup, this.connection) { CommandType = CommandType.Text }.ExecuteNonQuery();
@@ -495,8 +488,8 @@ public sealed class SetupForm : Form
             {
                 Parameters =
                 {
-                    {StringTable.cq(270505794), (object)this.repositoryUrl},
-                    {StringTable.cq(270505151), (object)StringTable.cq(270505131)},
+                    {StringTable.cq(270505794), this.repositoryUrl},
+                    {StringTable.cq(270505151), StringTable.cq(270505131)},
                 }
             }.ExecuteNonQuery();
             Application.DoEvents();
@@ -514,9 +507,9 @@ public sealed class SetupForm : Form
             {
                 Parameters =
                 {
-                    {StringTable.cq(270505163), (object)this.secondaryRepositoryUrl},
-                    {StringTable.cq(270505151), (object)StringTable.cq(270505017)},
-                    {StringTable.cq(270504999), (object)StringTable.cq(270504982)},
+                    {StringTable.cq(270505163), this.secondaryRepositoryUrl},
+                    {StringTable.cq(270505151), StringTable.cq(270505017)},
+                    {StringTable.cq(270504999), StringTable.cq(270504982)},
                 }
             }.ExecuteNonQuery();
             Application.DoEvents();
@@ -604,15 +597,13 @@ public sealed class SetupForm : Form
             service.RootFolder.RegisterTaskDefinition(StringTable.cq(270504743), definition);
         }
 
+        Dictionary<string, object> properties = new Dictionary<string, object>
         {
-            Dictionary<string, object> properties = new Dictionary<string, object>
-            {
-                {StringTable.cq(270501347), this.assemblyVersion},
-            };
-            // The success record carries only the assembly version, unlike the error records,
-            // which also carry the exception message.
-            this.logClient.WriteLogAsync(StringTable.cq(270504813), StringTable.cq(270504792), this.serverTextBox.Text, properties);
-        }
+            {StringTable.cq(270501347), this.assemblyVersion},
+        };
+        // The success record carries only the assembly version, unlike the error records,
+        // which also carry the exception message.
+        this.logClient.WriteLogAsync(StringTable.cq(270504813), StringTable.cq(270504792), this.serverTextBox.Text, properties);
 
         MessageBox.Show(this.doneMessage);
     }
