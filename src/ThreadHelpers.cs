@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Threading;
 
 internal static class ThreadHelpers
@@ -13,7 +14,7 @@ internal static class ThreadHelpers
         private int position;
         public int Tag;
 
-        [global::System.Diagnostics.DebuggerHidden]
+        [DebuggerHidden]
         public ThreadAffineSlot(int state)
         {
             this.state = state;
